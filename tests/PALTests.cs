@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using NSubstitute;
+using NSubstitute.ExceptionExtensions;
 using PlatformAbstractionLayer;
 using Xunit;
 
@@ -74,7 +75,7 @@ public class PALTests
     }
 
     [Fact]
-    public async Task UserRethrowsAFailedOrCanceledSignIn()
+    public async Task UserRethrowsAFailedOrCanceledSignInOrUserLookup()
     {
         var failure = new InvalidOperationException("sign-in failed");
         InitializeWith(SignIn(Task.FromException<UserID>(failure)));
@@ -83,6 +84,11 @@ public class PALTests
 
         InitializeWith(SignIn(Task.FromCanceled<UserID>(new CancellationToken(true))));
         await Assert.ThrowsAsync<TaskCanceledException>(() => PAL.User);
+
+        var userRelations = Substitute.For<IUserRelationsAPI>();
+        userRelations.GetUser(Arg.Any<UserID>()).Throws(failure);
+        InitializeWith(SignIn(Task.FromResult(new UserID("player-1"))), userRelations);
+        Assert.Same(failure, await Assert.ThrowsAsync<InvalidOperationException>(() => PAL.User.WaitAsync(TimeSpan.FromSeconds(5))));
     }
 
     [Fact]

@@ -160,17 +160,28 @@ namespace PlatformAbstractionLayer
             instance.manager.Initialize();
 
             // The continuation runs on a thread-pool thread rather than Unity's main thread, so
-            // GetUser must not call Unity APIs that require the main thread.
+            // GetUser must not call Unity APIs that require the main thread. It completes the
+            // instance it was started for, even after a later Initialize or OnGameDestroy.
+            var pal = instance;
             authentication.AuthenticateToPlatform().ContinueWith(t =>
             {
                 // Each outcome is forwarded with a TrySet call, so PAL.User always ends up
-                // faulted, canceled or holding the looked-up user.
+                // faulted, canceled or holding the looked-up user; a failed lookup faults it too.
                 if (t.IsFaulted)
-                    instance.authUserSource.TrySetException(t.Exception);
+                    pal.authUserSource.TrySetException(t.Exception);
                 else if (t.IsCanceled)
-                    instance.authUserSource.TrySetCanceled();
+                    pal.authUserSource.TrySetCanceled();
                 else
-                    instance.authUserSource.TrySetResult(instance.userRelations.GetUser(t.Result));
+                {
+                    try
+                    {
+                        pal.authUserSource.TrySetResult(pal.userRelations.GetUser(t.Result));
+                    }
+                    catch (Exception e)
+                    {
+                        pal.authUserSource.TrySetException(e);
+                    }
+                }
             });
         }
 
