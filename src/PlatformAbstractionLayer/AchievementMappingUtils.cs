@@ -20,7 +20,7 @@ namespace PlatformAbstractionLayer
         public class AchievementMapping
         {
             /// <summary>
-            /// Forward and reverse stat tables are separate dictionaries; nothing shown keeps them
+            /// Forward and reverse stat tables are separate dictionaries; nothing keeps them
             /// consistent, so the JSON must supply both.
             /// </summary>
             readonly Dictionary<string, string> _statIDToPlatformID;
